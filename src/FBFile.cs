@@ -12,8 +12,7 @@ namespace FileBone
         private long _Size=0;
         public long Size
         {
-            // Setter casts through int, so sizes above int.MaxValue do not keep their value.
-            set {_Size=(int)value;}
+            set {_Size=value;}
             get {return _Size;}
         }
         private string _Name="";

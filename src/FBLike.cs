@@ -22,8 +22,8 @@ namespace FileBone
             if (destination.Keywords.Length < 2)
                 return (0);
 
-            // Every key except the last is tried, and earlier keys weigh more. With 4 keys, full =
-            // 4+3+2 = 9 and each hit adds 3, so all three hits give 9/9 = 1.
+            // Every key except the last is tried, and earlier keys weigh more: each hit adds its own
+            // weight keys.Length - i, so all hits give full/full = 1.
             string[] keys = destination.Keywords.Split('_');
             int good = 0, full = 0;
             for (int i = 0; i < keys.Length - 1; i++)
@@ -31,7 +31,7 @@ namespace FileBone
                 full += keys.Length - i;
                 if (source.Keywords.Contains(keys[i]))
                 {
-                    good += (keys.Length - 1);
+                    good += (keys.Length - i);
                 }
             }
           
