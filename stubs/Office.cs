@@ -160,7 +160,7 @@ namespace Microsoft.Office.Interop.Excel
                 used.Rows = new Range();
                 used.Rows.Count = cells.Count;
                 used.Columns = new Range();
-                used.Columns.Count = cells.Count == 0 ? 0 : columns;
+                used.Columns.Count = columns;
                 return used;
             }
         }
