@@ -20,6 +20,10 @@ namespace FileBone
         private TextBox text = new TextBox();
         private FlowLayoutPanel cards = new FlowLayoutPanel();
         private Label status = new Label();
+
+        /// <summary>
+        /// 各硬盘的监视器，窗口存在期间保持引用
+        /// </summary>
         private List<FileSystemWatcher> watchers = new List<FileSystemWatcher>();
 
         /// <summary>

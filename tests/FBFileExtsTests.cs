@@ -9,8 +9,7 @@ namespace FileBone.Tests
         [Fact]
         public void LoadWithoutConfigKeepsDocAloneAndWritesTheFile()
         {
-            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(dir);
+            string dir = FBJobsTests.NewDir();
             FBFileExts exts = new FBFileExts();
             exts.Load(dir);
             Assert.True(exts.Yes("DOC"));

@@ -19,7 +19,7 @@ namespace FileBone.Tests
         const string Report = "项目报告：项目报告总结会议内容，会议决定加强管理。";
         const string Training = "员工培训计划，员工培训课程安排。";
 
-        static string NewDir()
+        internal static string NewDir()
         {
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
