@@ -150,8 +150,10 @@ namespace FileBone
             if (Items[fa.Name] != null)
             {
                 FBFile ft = (FBFile)(Items[fa.Name]);
-                // The entry stays under its old key in the table; only its Name changes.
+                // The entry moves from its old key to the new name's key.
+                Items.Remove(fa.Name);
                 ft.Name = newname;
+                Items[ft.Name] = ft;
             }
         }
 

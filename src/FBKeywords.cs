@@ -24,11 +24,10 @@ namespace FileBone
 		/// </summary>
 		static string cfilter="从当的等都而该个和很或及即几仅可了哪那你您且如尚甚是他它网为我勿也已以应由又于予与月在则者这之至中最";
 		/// <summary>
-		/// Each English stop word ends with a space, and lookups append a space too, so "com"
-		/// matches "com " but the check is still a substring test. A word such as "om" also matches
-		/// inside "com ".
+		/// Each English stop word stands between spaces, and lookups put a space on both sides, so
+		/// "com" matches " com " while a word such as "om" does not match inside it.
 		/// </summary>
-		static string efilter="http www com gov net nbsp asp aspx php jsp copyright copy all rights reserved uploadfile "
+		static string efilter=" http www com gov net nbsp asp aspx php jsp copyright copy all rights reserved uploadfile "
 			+"href jpg gif inc tag images image false true powered discuz bbs viewthread php "
 			+"smilies default target blank ldquo rdquo middot mdash ";
 
@@ -90,10 +89,11 @@ namespace FileBone
 			// the returned string.
 			Hashtable htHashes=new Hashtable();
 			ASCIIEncoding aCoder=new ASCIIEncoding();
-			// ASCII encoding gives one byte per UTF-16 char and turns every non-ASCII char into
-			// '?' (63), so byte i still lines up with inputData[i], and 63 marks a Chinese or
-			// other non-ASCII char. A literal '?' in the text falls into the same branch.
-			byte[] ArrCSdata=aCoder.GetBytes(inputData.ToLower());
+			// ASCII encoding turns every non-ASCII char into '?' (63), but a surrogate pair would
+			// give only one byte, so each surrogate half is first made a '?' of its own: byte i
+			// then lines up with inputData[i], and 63 marks a Chinese or other non-ASCII char. A
+			// literal '?' in the text falls into the same branch.
+			byte[] ArrCSdata=aCoder.GetBytes(Regex.Replace(inputData.ToLower(),"[\ud800-\udfff]","?"));
 			// The type codes are reused as states in c_PreType: 63 after non-ASCII, 97 after a
 			// letter, 0 after anything else.
 			int c_Type_English=1,c_Type_Other=0,m_MaxNumber=63,m_MinNumber=97;
@@ -115,7 +115,7 @@ namespace FileBone
 				{
 					if(v_EnglishWord!="")
 					{
-						if(!efilter.Contains(v_EnglishWord+" ") && v_EnglishWord.Length>1 && v_EnglishWord.Length<MAX_ENGLISH_WORD_LENGTH)
+						if(!efilter.Contains(" "+v_EnglishWord+" ") && v_EnglishWord.Length>1 && v_EnglishWord.Length<MAX_ENGLISH_WORD_LENGTH)
 						{
 							outString.Append(v_EnglishWord+" ");
 							v_EnglishWords++;
@@ -271,7 +271,7 @@ namespace FileBone
 							// join into one word.
 							if(inputData.Substring(i,1)!=";")//一般单词都以空格为结束符
 							{//对非空格分界的英文单词处理，如"sex."
-								if(!efilter.Contains(v_EnglishWord+" ") && v_EnglishWord.Length>1 && v_EnglishWord.Length<MAX_ENGLISH_WORD_LENGTH)
+								if(!efilter.Contains(" "+v_EnglishWord+" ") && v_EnglishWord.Length>1 && v_EnglishWord.Length<MAX_ENGLISH_WORD_LENGTH)
 								{
 									outString.Append(v_EnglishWord+" ");
 									v_EnglishWords++;
@@ -303,7 +303,7 @@ namespace FileBone
 			}
 			if(v_EnglishWord!="")
 			{
-				if(!efilter.Contains(v_EnglishWord+" ") && v_EnglishWord.Length>1 && v_EnglishWord.Length<MAX_ENGLISH_WORD_LENGTH)
+				if(!efilter.Contains(" "+v_EnglishWord+" ") && v_EnglishWord.Length>1 && v_EnglishWord.Length<MAX_ENGLISH_WORD_LENGTH)
 				{
 					outString.Append(v_EnglishWord+" ");
 				}
@@ -441,7 +441,7 @@ namespace FileBone
 			{
 				string s2=s.Trim();
 				// s is already split on spaces, so s and s2 hold the same text here.
-				if(!efilter.Contains(s+" ") && s2!="" && s2.Length>2 && s2.Length<MAX_ENGLISH_WORD_LENGTH)
+				if(!efilter.Contains(" "+s+" ") && s2!="" && s2.Length>2 && s2.Length<MAX_ENGLISH_WORD_LENGTH)
 				{
 					if(ht[s2]==null)
 					{

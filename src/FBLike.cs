@@ -65,9 +65,9 @@ namespace FileBone
             FileInfo fib = new FileInfo(destination.Name);
 
             // The extension is removed before comparing, so "a.doc" and "a.txt" compare as "a" and
-            // "a" and score 1.
-            string faa = fia.Name.ToLower().Replace(fia.Extension.ToLower(),"");          
-            string fab = fib.Name.ToLower().Replace(fib.Extension.ToLower(),"");
+            // "a" and score 1; a name without an extension is compared whole.
+            string faa = fia.Extension == "" ? fia.Name.ToLower() : fia.Name.ToLower().Replace(fia.Extension.ToLower(),"");          
+            string fab = fib.Extension == "" ? fib.Name.ToLower() : fib.Name.ToLower().Replace(fib.Extension.ToLower(),"");
 
             // When one name contains the other, the score is 1 outright.
             if (faa.Contains(fab))

@@ -136,15 +136,18 @@ namespace FileBone
             try
             {
                 FBPath fp = paths.Peek();
-                paths.Pop();
-                // PushAll reads Childs and FileCount when it refills the stack.
-                fp.Childs = paths.Search(fp.Name);
-                fp.FileCount = files.Search(fp.Name, exts);
-                fp.Loop++;
+                if (fp != null)
+                {
+                    paths.Pop();
+                    // PushAll reads Childs and FileCount when it refills the stack.
+                    fp.Childs = paths.Search(fp.Name);
+                    fp.FileCount = files.Search(fp.Name, exts);
+                    fp.Loop++;
+                }
             }
-            catch (InvalidOperationException)
+            catch (Exception)
             {
-                // Peek found no folder to refill the stack with: this tick skips the folder step.
+                // A folder that can't be read (no rights, say) has been popped: the crawl goes on.
             }
             FBFile f = files.Peek();
             if (f != null)

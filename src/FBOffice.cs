@@ -47,9 +47,10 @@ namespace FileBone
             object falseValue = false;
 
             StringBuilder detail = new StringBuilder();
+            Microsoft.Office.Interop.Word._Application wordApplication = null;
             try
             {
-                Microsoft.Office.Interop.Word._Application wordApplication = new Microsoft.Office.Interop.Word.ApplicationClass();
+                wordApplication = new Microsoft.Office.Interop.Word.ApplicationClass();
                 wordApplication.Visible = false;
                 Microsoft.Office.Interop.Word._Document wordDocument = wordApplication.Documents.Open(ref fileName,
                     ref isReadOnly, ref isVisible, ref falseValue, ref miss, ref miss,
@@ -69,10 +70,12 @@ namespace FileBone
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // On failure the exception text is returned as if it were document content.
-                detail.AppendLine(ex.ToString());
+                // On failure Word is told to quit, so no hidden Word process stays behind, and
+                // only the text read so far is returned, never the error text.
+                if (wordApplication != null)
+                    wordApplication.Quit(ref falseValue, ref miss, ref miss);
             }
             return detail.ToString();
         }
@@ -110,6 +113,10 @@ namespace FileBone
                     if (sheet == null) break;
                     int rows = sheet.UsedRange.Rows.Count;
                     int columns = sheet.UsedRange.Columns.Count;
+                    // The used range need not start at A1: cells are read from its first row and
+                    // column.
+                    int row0 = sheet.UsedRange.Row;
+                    int column0 = sheet.UsedRange.Column;
                     // A sheet with an empty used range stops the loop, so later sheets are not
                     // read.
                     if (rows < 1 || columns < 1) break;
@@ -119,7 +126,7 @@ namespace FileBone
                         {
                             // Cells are read one at a time through Range.Text, which gives the
                             // displayed, formatted value; rows are separated by line breaks.
-                            rng = sheet.get_Range(sheet.Cells[r + 1, c + 1], sheet.Cells[r + 1, c + 1]);
+                            rng = sheet.get_Range(sheet.Cells[r + row0, c + column0], sheet.Cells[r + row0, c + column0]);
                             if (rng != null) detail.Append(rng.Text + " ");
                             else detail.Append(" ");
                         }
@@ -172,9 +179,10 @@ namespace FileBone
         {
             if (!File.Exists(fileName)) return "没有找到" + fileName + "文件!";
             StringBuilder detail = new StringBuilder();
+            PowerPoint.Application ppt = null;
             try
             {
-                PowerPoint.Application ppt = new PowerPoint.ApplicationClass();
+                ppt = new PowerPoint.ApplicationClass();
                 PowerPoint.Presentation prst = ppt.Presentations.Open(fileName,
                     MsoTriState.msoCTrue, MsoTriState.msoFalse, MsoTriState.msoFalse);
                 foreach (PowerPoint.Slide s in prst.Slides)// 某一单页幻灯片
@@ -197,9 +205,11 @@ namespace FileBone
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                detail.AppendLine(ex.ToString());
+                // As for Word: PowerPoint is told to quit and no error text is returned as slide text.
+                if (ppt != null)
+                    ppt.Quit();
             }
             return detail.ToString();
         }

@@ -232,7 +232,10 @@ namespace FileBone
             if (Items[fa.Name] != null)
             {
                 FBPath ft = (FBPath)(Items[fa.Name]);
+                // The entry moves from its old key to the new name's key.
+                Items.Remove(fa.Name);
                 ft.Name = newname;
+                Items[ft.Name] = ft;
             }
         }
 
@@ -269,9 +272,9 @@ namespace FileBone
                     {
                         if (line.Trim() != "" && line.StartsWith("//") == false)
                         {
-                            // The duplicate check uses the raw line, while the table key is the
-                            // parsed name, so it only catches identical lines. A line with fewer
-                            // than three fields adds an entry with an empty name.
+                            // The table is keyed by the parsed name: on a duplicate name the first
+                            // line wins. A line with fewer than three fields adds an entry with an
+                            // empty name.
                             if (Items[line] == null)
                             {
                                 string[] items = line.Trim().Split(' ');
@@ -282,8 +285,11 @@ namespace FileBone
                                     fa.Update = DateTime.Parse(items[1].Replace("_", " "));
                                     fa.Name = items[2].ToLower();                                    
                                 }
-                                Items.Add(fa.Name, fa);
-                                Push(fa);
+                                if (Items[fa.Name] == null)
+                                {
+                                    Items.Add(fa.Name, fa);
+                                    Push(fa);
+                                }
                             }
                         }
                     }
@@ -428,10 +434,10 @@ namespace FileBone
              if (PathStack.Count == 0)
             {
                 // An empty stack is refilled from the whole collection, so scanning cycles through
-                // the folders again.
+                // the folders again; when no folder qualifies, null is returned.
                 PushAll();
             }
-            return (PathStack.Peek());
+            return (PathStack.Count > 0 ? PathStack.Peek() : null);
         }
 
         /// <summary>

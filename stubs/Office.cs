@@ -145,7 +145,7 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>
-        /// 已用区域：行数为行的数量，列数为最多的字段数
+        /// 已用区域：从 A1 开始，行数为行的数量，列数为最多的字段数
         /// </summary>
         public Range UsedRange
         {
@@ -157,6 +157,8 @@ namespace Microsoft.Office.Interop.Excel
                     columns = Math.Max(columns, row.Length);
                 }
                 Range used = new Range();
+                used.Row = 1;
+                used.Column = 1;
                 used.Rows = new Range();
                 used.Rows.Count = cells.Count;
                 used.Columns = new Range();
@@ -188,6 +190,8 @@ namespace Microsoft.Office.Interop.Excel
     {
         internal List<string[]> sheet;
         public int Count;
+        public int Row;
+        public int Column;
         public Range Rows;
         public Range Columns;
         public object Text = "";

@@ -74,6 +74,7 @@ namespace FileBone.Tests
 
             Assert.Equal(0, paths.Search(root + "/missing"));
             Assert.Equal(0, files.Search(root + "/missing", exts));
+            Assert.Null(new FBPaths().Peek());
         }
 
         [Fact]
@@ -162,6 +163,12 @@ namespace FileBone.Tests
             Assert.Equal(0.8 * 3825 / 5150, FBLike.LikeOfFile(Source(first), destination), 10);
             Assert.Equal(0.8 * 1325 / 5150, FBLike.LikeOfFile(Source(last), destination), 10);
             Assert.Equal(1.0, FBLike.LikeOfFile(Source(all), destination));
+
+            // A name without an extension is compared whole: "readme" is part of "readme2".
+            destination.Name = "/x/readme2.txt";
+            FBFile source = Source(new StringBuilder());
+            source.Name = "/x/readme";
+            Assert.Equal(0.2, FBLike.LikeOfFile(source, destination), 10);
         }
 
         static FBFile Source(StringBuilder keywords)
@@ -190,8 +197,19 @@ namespace FileBone.Tests
 
             files.Delete(root + "/b.txt");
             Assert.Equal(new List<string> { root + "/a.txt" }, files.Query(root));
+            File.Move(root + "/a.txt", root + "/d.txt");
             files.Rename(root + "/a.txt", root + "/d.txt");
             Assert.Equal(new List<string> { root + "/d.txt" }, files.Query(root));
+            files.Search(root, Exts(".txt"));
+            Assert.Equal(new List<string> { root + "/d.txt" }, files.Query(root));
+
+            Directory.CreateDirectory(root + "/s1");
+            FBPaths paths = new FBPaths();
+            paths.Add(root + "/s1");
+            Directory.Move(root + "/s1", root + "/s2");
+            paths.Rename(root + "/s1", root + "/s2");
+            paths.Add(root + "/s2");
+            Assert.Equal(1, paths.Count);
         }
 
         [Fact]
@@ -224,11 +242,16 @@ namespace FileBone.Tests
         }
 
         [Fact]
-        public void TextOfATxtFileIsItsText()
+        public void TextOfAFileIsItsTextAlone()
         {
             string root = NewDir();
             File.WriteAllText(root + "/a.txt", Report);
             Assert.Equal(Report, new FBFile().Text(root + "/a.txt"));
+            // Here releasing the Office objects fails, and that error is no part of the text.
+            File.WriteAllText(root + "/b.doc", Report);
+            Assert.Equal(Report, new FBFile().Text(root + "/b.doc"));
+            File.WriteAllText(root + "/c.ppt", Report);
+            Assert.Equal(Report + Environment.NewLine, new FBFile().Text(root + "/c.ppt"));
         }
     }
 }
