@@ -96,7 +96,7 @@ namespace FileBone
 			byte[] ArrCSdata=aCoder.GetBytes(Regex.Replace(inputData.ToLower(),"[\ud800-\udfff]","?"));
 			// The type codes are reused as states in c_PreType: 63 after non-ASCII, 97 after a
 			// letter, 0 after anything else.
-			int c_Type_English=1,c_Type_Other=0,m_MaxNumber=63,m_MinNumber=97;
+			int c_Type_English=1,c_Type_Other=0,c_Type_Chinese=63,c_Type_Letter=97;
 
 			StringBuilder outString=new StringBuilder();
 			int v_Len=ArrCSdata.Length,c_CurrType=0,c_PreType=c_Type_English,c_CurChineseWords=0;
@@ -111,7 +111,7 @@ namespace FileBone
 				
 				c_CurrType=ArrCSdata[i];
 				// Non-ASCII char: any English word in progress ends here.
-				if(c_CurrType==m_MaxNumber)
+				if(c_CurrType==c_Type_Chinese)
 				{
 					if(v_EnglishWord!="")
 					{
@@ -133,7 +133,7 @@ namespace FileBone
 						if(hFilter[v_ChineseWord]!=null) //被过滤
 						{
 							v_ChineseWord="";
-							c_PreType=m_MaxNumber;
+							c_PreType=c_Type_Chinese;
 							continue;
 						}
 						if(hWords[v_ChineseWord]!=null) //词汇表中
@@ -155,7 +155,7 @@ namespace FileBone
 							outString.Append(v_ChineseWord+" ");
 							c_CurChineseWords++;
 							v_ChineseWord="";
-							c_PreType=m_MaxNumber;
+							c_PreType=c_Type_Chinese;
 							continue;
 						}
 						string v_ChineseWord2=v_ChineseWord.Substring(0,2);
@@ -164,7 +164,7 @@ namespace FileBone
 							// Only the 2-char prefix is consumed; the third char stays as the
 							// start of the next window.
 							v_ChineseWord=v_ChineseWord.Substring(2);
-							c_PreType=m_MaxNumber;
+							c_PreType=c_Type_Chinese;
 							continue;
 						}
 						if(hWords[v_ChineseWord2]!=null) //在词汇表中
@@ -184,7 +184,7 @@ namespace FileBone
 							v_ChineseWord=v_ChineseWord.Substring(2);
 							c_CurChineseWords++;
 							outString.Append(v_ChineseWord2+" ");
-							c_PreType=m_MaxNumber;
+							c_PreType=c_Type_Chinese;
 							continue;
 						}
 						//对碎片词处理
@@ -200,7 +200,7 @@ namespace FileBone
 						// fires again on the next non-ASCII char.
 						v_ChineseWord=v_ChineseWord.Substring(1);
 					}
-					c_PreType=m_MaxNumber;
+					c_PreType=c_Type_Chinese;
 				}
 				else if(c_CurrType>=97 && c_CurrType<=122)
 				{//a-z,convert to lower case
@@ -208,12 +208,12 @@ namespace FileBone
 					v_EnglishWord+=inputData.Substring(i,1);
 					// On a switch from Chinese to a letter, the leftover 1-2 Chinese chars are
 					// flushed; unlike the 3-char path they are not added to htHashes.
-					if(c_PreType!=m_MinNumber && v_ChineseWord!="") //转换了类型，但字符串不为空
+					if(c_PreType!=c_Type_Letter && v_ChineseWord!="") //转换了类型，但字符串不为空
 					{
 						if(hFilter[v_ChineseWord]!=null) //被过滤
 						{
 							v_ChineseWord="";
-							c_PreType=m_MinNumber;
+							c_PreType=c_Type_Letter;
 							continue;
 						}
 						if(hWords[v_ChineseWord]!=null) //词汇表中
@@ -221,7 +221,7 @@ namespace FileBone
 							outString.Append(v_ChineseWord+" ");
 							c_CurChineseWords++;
 							v_ChineseWord="";
-							c_PreType=m_MinNumber;
+							c_PreType=c_Type_Letter;
 							continue;
 						}
 						//对碎片词处理
@@ -232,7 +232,7 @@ namespace FileBone
 						}
 						v_ChineseWord="";
 					}
-					c_PreType=m_MinNumber;
+					c_PreType=c_Type_Letter;
 				}
 				else
 				{
