@@ -58,8 +58,7 @@ namespace FileBone
 			// Every non-letter becomes a space, so runs of letters stay separated, e.g.
 			// "abc,def1g" -> "abc def g".
 			Regex ss=new Regex("[^a-z]",RegexOptions.IgnoreCase);
-			string outString=ss.Replace(inputString," ");
-			return outString;
+			return ss.Replace(inputString," ");
 		}
 
 		/// <summary>
@@ -69,8 +68,7 @@ namespace FileBone
 		static string PureChinese(string inputString)
 		{
 			Regex ss=new Regex(@"[^\u4e00-\u9fa5]",RegexOptions.IgnoreCase);
-			string outString=ss.Replace(inputString,"");
-			return outString;
+			return ss.Replace(inputString,"");
 		}
 
 		/// <summary>
@@ -529,9 +527,9 @@ namespace FileBone
 		{
 			SingleWord v_x=(SingleWord)x;
 			SingleWord v_y=(SingleWord)y;
-			if(Convert.ToInt32(v_x.Freq)>Convert.ToInt32(v_y.Freq)) 
+			if(v_x.Freq>v_y.Freq) 
 				return -1;
-			if(Convert.ToInt32(v_x.Freq)==Convert.ToInt32(v_y.Freq)) 
+			if(v_x.Freq==v_y.Freq) 
 				return 0;
 			return 1;
 		}
