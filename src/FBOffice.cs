@@ -40,9 +40,9 @@ namespace FileBone
             if (!File.Exists(fileName as string)) return "没有找到" + fileName + "文件!";
 
             object miss = Missing.Value;
+            // Word's Open takes ConfirmConversions second and ReadOnly third.
+            object confirmConversions = true;
             object isReadOnly = true;
-            // Word's Open uses this third argument as ConfirmConversions, not visibility.
-            object isVisible = true;
 
             object falseValue = false;
 
@@ -53,7 +53,7 @@ namespace FileBone
                 wordApplication = new Microsoft.Office.Interop.Word.ApplicationClass();
                 wordApplication.Visible = false;
                 Microsoft.Office.Interop.Word._Document wordDocument = wordApplication.Documents.Open(ref fileName,
-                    ref isReadOnly, ref isVisible, ref falseValue, ref miss, ref miss,
+                    ref confirmConversions, ref isReadOnly, ref falseValue, ref miss, ref miss,
                     ref miss, ref miss, ref miss, ref miss, ref miss,
                     ref miss, ref miss, ref miss, ref miss);
                 detail.Append(wordDocument.Content.Text);

@@ -37,9 +37,11 @@ namespace Microsoft.Office.Interop.Word
     /// </summary>
     public class Documents
     {
-        public _Document Open(ref object fileName, ref object readOnly, ref object confirm, ref object a4,
-            ref object a5, ref object a6, ref object a7, ref object a8, ref object a9, ref object a10,
-            ref object a11, ref object a12, ref object a13, ref object a14, ref object a15)
+        public _Document Open(ref object fileName, ref object confirmConversions, ref object readOnly,
+            ref object addToRecentFiles, ref object passwordDocument, ref object passwordTemplate,
+            ref object revert, ref object writePasswordDocument, ref object writePasswordTemplate,
+            ref object format, ref object encoding, ref object visible, ref object openAndRepair,
+            ref object documentDirection, ref object noEncodingDialog)
         {
             _Document doc = new _Document();
             doc.Content.Text = File.ReadAllText((string)fileName);
@@ -91,9 +93,10 @@ namespace Microsoft.Office.Interop.Excel
     {
         private List<Workbook> books = new List<Workbook>();
 
-        public Workbook Open(string filename, object a2, object a3, object a4, object a5, object a6,
-            object a7, object a8, object a9, object a10, object a11, object a12, object a13,
-            object a14, object a15)
+        public Workbook Open(string filename, object updateLinks, object readOnly, object format,
+            object password, object writeResPassword, object ignoreReadOnlyRecommended, object origin,
+            object delimiter, object editable, object notify, object converter, object addToMru,
+            object local, object corruptLoad)
         {
             List<string[]> cells = new List<string[]>();
             foreach (string line in File.ReadAllLines(filename))
