@@ -170,9 +170,9 @@ namespace FileBone
             else
             {
                 g.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(240, 240, 200))
-                    , new System.Drawing.Rectangle(0, 20, pb.Width - 1, pb.Height - yOffset - 1));
+                    , new System.Drawing.Rectangle(0, yOffset, pb.Width - 1, pb.Height - yOffset - 1));
                 g.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(200, 240, 200))
-                    , new System.Drawing.Rectangle(0, 20, pb.Width - 1, 17));
+                    , new System.Drawing.Rectangle(0, yOffset, pb.Width - 1, 17));
                 g.DrawRectangle(new System.Drawing.Pen(System.Drawing.Color.Black, 1)
                     , new System.Drawing.Rectangle(0, yOffset, pb.Width - 1, pb.Height - yOffset - 1));
             }
